@@ -358,10 +358,12 @@ namespace Free_Youtube_Downloader.Classes
                                     item.TaskHandler.ClientHandle.Status = ThreadState.Canceled;
                                     // Abort raises ThreadAbortException in the worker, which
                                     // reports it as Canceled. Failures such as a thread that is
-                                    // already finished are swallowed.
-                                    item.WorkerThread.Abort(); //Actual Operation
+                                    // already finished are swallowed. The priority is set before
+                                    // the abort: Mono ends the process when it is set on a thread
+                                    // that the abort has already finished.
                                     item.WorkerThread.Priority = ThreadPriority.BelowNormal;
                                     item.WorkerThread.IsBackground = true;
+                                    item.WorkerThread.Abort(); //Actual Operation
                                     isChanged = true;
                                 }
                                 catch //Resource process occupation or thread deny, you can log it
