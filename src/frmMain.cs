@@ -132,13 +132,14 @@ public class frmMain : ComponentFactory.Krypton.Toolkit.KryptonForm
 
 	/// <summary>
 	/// Shows value in the cell kind of the row whose download runs on thread threadId; the
-	/// progress cell gets progress instead.
+	/// progress cell gets progress instead. The last-added item wins, as a finished thread's id may
+	/// be given to a later one.
 	/// </summary>
 	public void updateRowStatus(int threadId, string kind, string value, int progress)
 	{
 		BeginInvoke(new MethodInvoker(delegate
 		{
-			ItemInfo info = items.First(item => item.ThreadID == threadId);
+			ItemInfo info = items.Last(item => item.ThreadID == threadId);
 			dgvDownloads.Rows[info.Index].Cells[kind].Value = kind == "progress" ? progress : value;
 		}));
 	}
