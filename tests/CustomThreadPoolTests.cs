@@ -54,12 +54,14 @@ namespace Free_Youtube_Downloader.Tests
             // The scheduler starts one task every 10 ms, so the last of these is still queued.
             for (int i = 0; i < 3; i++) pool.AddThread(() => { });
             var handle = pool.AddThread(() => ran = true);
+            var next = pool.AddThread(() => ran = true);
 
             pool.CancelThread(handle);
+            pool.CancelThread(next);
 
             Thread.Sleep(500);
             Assert.False(ran);
-            Assert.DoesNotContain(pool.GetThreadList(), listed => listed.ID == handle.ID);
+            Assert.DoesNotContain(pool.GetThreadList(), listed => listed.ID == handle.ID || listed.ID == next.ID);
         }
 
         [Fact]
@@ -79,13 +81,45 @@ namespace Free_Youtube_Downloader.Tests
         }
 
         [Fact]
-        public void ATaskThatThrowsReportsAbortedAndDoesNotCallBack()
+        public void ATaskThatThrowsReportsAbortedToItsCallbackAndRetryRunsItAgain()
         {
-            bool calledBack = false;
-            var handle = pool.AddThread(() => throw new InvalidOperationException(), args => calledBack = true);
+            int runs = 0;
+            ThreadCallbackArgs result = null;
+            var handle = pool.AddThread(() => { if (Interlocked.Increment(ref runs) == 1) throw new InvalidOperationException(); }, args => result = args);
 
-            Assert.True(Wait.Until(() => StatusOf(handle) == ThreadState.Aborted));
-            Assert.False(calledBack);
+            Assert.True(Wait.Until(() => result != null));
+            Assert.Equal(ThreadState.Aborted, StatusOf(handle));
+            Assert.False(result.HasSuccess);
+            Assert.IsType<InvalidOperationException>(result.InnerException);
+
+            pool.Retry(handle);
+            Assert.True(Wait.Until(() => StatusOf(handle) == ThreadState.Completed));
+            Assert.Equal(2, runs);
+        }
+
+        [Fact]
+        public void NoMoreThanMaxThreadsTasksRunAtOnce()
+        {
+            pool.Clean();
+            var release = new ManualResetEvent(false);
+            pool.Max_Threads = 1;
+            try
+            {
+                var first = pool.AddThread(() => release.WaitOne());
+                var second = pool.AddThread(() => { });
+                Assert.True(Wait.Until(() => StatusOf(first) == ThreadState.Working));
+
+                Thread.Sleep(200);
+                Assert.Null(StatusOf(second));
+
+                release.Set();
+                Assert.True(Wait.Until(() => StatusOf(second) == ThreadState.Completed));
+            }
+            finally
+            {
+                pool.Max_Threads = 32;
+                release.Set();
+            }
         }
 
         [Fact]

@@ -94,7 +94,11 @@ namespace Free_Youtube_Downloader.Classes
                             isListChanged = true;
                         }
 
-                        if (waitList.Count > 0) //Execute one task at a time (Avoid data conflict & low efficiency)
+                        int running;
+                        lock (criticalLock) { running = pool.Count(ti => ti.TaskStatus == ThreadState.Working || ti.TaskStatus == ThreadState.Nostarted); }
+
+                        // A task waits in the queue while Max_Threads tasks are running.
+                        if (waitList.Count > 0 && running < Max_Threads) //Execute one task at a time (Avoid data conflict & low efficiency)
                         {
                             var taskHandle = waitList.Peek();
 
@@ -169,9 +173,9 @@ namespace Free_Youtube_Downloader.Classes
 
                 lock (taskItem)
                 {
-                    // Canceled is accepted so that Retry can rerun the same TaskItem on a fresh
-                    // thread.
-                    if (taskItem.TaskStatus == ThreadState.Nostarted || taskItem.TaskStatus == ThreadState.Canceled)
+                    // Canceled and Aborted are accepted so that Retry can rerun the same TaskItem on a
+                    // fresh thread.
+                    if (taskItem.TaskStatus == ThreadState.Nostarted || taskItem.TaskStatus == ThreadState.Canceled || taskItem.TaskStatus == ThreadState.Aborted)
                     {
                         taskItem.TaskStatus = ThreadState.Working;
                         taskItem.TaskHandler.ClientHandle.Status = ThreadState.Working;
@@ -192,8 +196,8 @@ namespace Free_Youtube_Downloader.Classes
                         //Execute task function
                         taskItem.TaskHandler.Task();
 
-                        // TaskStatus changes only on this path. On abort or exception, only the
-                        // client handle's status is updated.
+                        // On abort only the client handle's status is updated here: CancelThread
+                        // has already set TaskStatus to Canceled.
                         taskItem.TaskStatus = ThreadState.Completed; //End as completed
                         taskItem.TaskHandler.ClientHandle.Status = ThreadState.Completed;
 
@@ -212,6 +216,7 @@ namespace Free_Youtube_Downloader.Classes
                     }
                     catch (Exception ex) //Task error (Exception)
                     {
+                        taskItem.TaskStatus = ThreadState.Aborted;
                         taskItem.TaskHandler.ClientHandle.Status = ThreadState.Aborted;
 
                         callbackArgs.HasSuccess = false;
@@ -222,10 +227,10 @@ namespace Free_Youtube_Downloader.Classes
 
                     lock (taskItem)
                     {
-                        // The callback runs only after normal completion, and CancelThread clears
+                        // The callback gets the completion or the failure, and CancelThread clears
                         // it, so a cancelled task never calls back. Callback exceptions are
                         // swallowed so they cannot end the worker.
-                        if (taskItem.TaskHandler.Callback != null && taskItem.TaskStatus == ThreadState.Completed)
+                        if (taskItem.TaskHandler.Callback != null && taskItem.TaskStatus != ThreadState.Canceled)
                         {
                             try
                             {
@@ -271,9 +276,12 @@ namespace Free_Youtube_Downloader.Classes
         {
             var list = new List<ClientHandler>();
 
-            foreach (var task in this.pool)
+            lock (criticalLock)
             {
-                list.Add(task.TaskHandler.ClientHandle.Clone());
+                foreach (var task in this.pool)
+                {
+                    list.Add(task.TaskHandler.ClientHandle.Clone());
+                }
             }
 
             return list.ToArray();
@@ -316,12 +324,12 @@ namespace Free_Youtube_Downloader.Classes
             // the queue into the pool halfway through.
             lock (_threadPool.syncLock) //Thread-safe
             {
-                var taskHandle = _threadPool.waitList.FirstOrDefault(handler => handler.ClientHandle.ID == clientHandler.ID);
+                var taskHandle = _threadPool.waitList.FirstOrDefault(handler => handler.ClientHandle != null && handler.ClientHandle.ID == clientHandler.ID);
 
                 if (taskHandle != null) //Remove from wait-list
                 {
                     // Clearing the handle in place keeps the queue order. The scheduler drops the
-                    // emptied entry on its next pass.
+                    // emptied entry once it reaches the head of the queue.
                     taskHandle.Task = null;
                     taskHandle.Callback = null;
                     taskHandle.ClientHandle = null;
@@ -383,6 +391,15 @@ namespace Free_Youtube_Downloader.Classes
         /// </summary>
         public void CancelAllThread()
         {
+            // Queued tasks are cancelled first, so that none of them starts afterwards.
+            List<ClientHandler> queued = null;
+            lock (syncLock) { queued = waitList.Where(handle => handle.ClientHandle != null).Select(handle => handle.ClientHandle).ToList(); }
+
+            foreach (var handle in queued)
+            {
+                CancelThread(handle);
+            }
+
             List<TaskItem> temp = null;
 
             lock (criticalLock)
@@ -439,7 +456,7 @@ namespace Free_Youtube_Downloader.Classes
                 CancelThread(task.TaskHandler.ClientHandle);
             }
 
-            pool.Clear();
+            lock (criticalLock) { pool.Clear(); }
 
             CallbackListChanged();
         }
