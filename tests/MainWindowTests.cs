@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Free_Youtube_Downloader.Classes;
 using Free_Youtube_Downloader.Properties;
@@ -140,6 +142,10 @@ namespace Free_Youtube_Downloader.Tests
             grid.CurrentCell = row.Cells["title"];
             ((Button)window.Controls["btnCancel"]).PerformClick();
             Assert.True(Wait.Until(() => "Canceled".Equals(row.Cells["status"].Value)));
+            // The stand-in would have written the whole file within two seconds had it gone on.
+            var items = (List<ItemInfo>)typeof(frmMain).GetField("items", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+            System.Threading.Thread.Sleep(3000);
+            Assert.True(new FileInfo(Path.Combine(Path.GetTempPath(), items[0].TempName + ".mp4")).Length < 65536);
 
             ((Button)window.Controls["btnRetry"]).PerformClick();
             Assert.Equal("Finished", StatusWhenDone(row));

@@ -129,6 +129,7 @@ namespace Free_Youtube_Downloader.Classes
                         Process process = new Process();
                         process.StartInfo = start;
                         process.Start();
+                        process.BeginErrorReadLine();
                         StreamReader standardOutput = process.StandardOutput;
                         output = process.StandardOutput.ReadToEnd();
                         process.WaitForExit();
@@ -192,113 +193,121 @@ namespace Free_Youtube_Downloader.Classes
 
             process_ = new Process();
             process_.StartInfo = start_;
-            process_.Start();
-
-            // Standard output is parsed line by line until the downloader closes it. Standard
-            // error is read only after that.
-            while (!process_.StandardOutput.EndOfStream)
+            // Standard error is read as it comes, so the downloader never waits on a full pipe
+            // while standard output is parsed line by line until the downloader closes it.
+            process_.ErrorDataReceived += (sender, e) =>
             {
-                string line;
-                line = process_.StandardOutput.ReadLine();
-
                 try
                 {
-                    // Checked once per output line, so a cancel takes effect at the next line the
-                    // downloader prints.
-                    if (info.Cancelled)
-                    {
-                        return;
-                    }
-                    if (!String.IsNullOrEmpty(line))
-                    {
+                    if (!String.IsNullOrEmpty(e.Data))
+                        Debug.WriteLine("Error: " + e.Data);
+                }
+                catch
+                { }
+            };
+            process_.Start();
+            process_.BeginErrorReadLine();
 
-                        // Only the part before the dot is kept, so "42.7%" reports 42.
-                        Regex ProgressRegex = new Regex(@"(\d{1,3}.\d{1,3})%");
-                        Match m = ProgressRegex.Match(line);
-                        if (m.Success)
+            try
+            {
+                while (!process_.StandardOutput.EndOfStream)
+                {
+                    string line;
+                    line = process_.StandardOutput.ReadLine();
+
+                    try
+                    {
+                        // Checked once per output line, so a cancel takes effect at the next line the
+                        // downloader prints; the downloader is ended with it.
+                        if (info.Cancelled)
                         {
-                            string value = m.Value.Replace("%", "");
-                            try
-                            {
-                                int progress = int.Parse(value.ToString().Split('.')[0]);
-                                // Values of 0 or above 100 are not forwarded to the row.
-                                if (progress > 0 && progress <= 100)
-                                {
-                                    frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "progress", "", progress);
-                                }
-                            }
-                            catch
-                            {
-                            }
+                            if (!process_.HasExited) process_.Kill();
+                            return;
                         }
-
-                        if (String.IsNullOrEmpty(info.Size))
+                        if (!String.IsNullOrEmpty(line))
                         {
-                            // From "of 10.00MiB at 1.20MiB/s", this captures "10.00MiB".
-                            Regex SizeRegex = new Regex(@"of (.*) at");
-                            m = SizeRegex.Match(line);
+
+                            // Only the part before the dot is kept, so "42.7%" reports 42.
+                            Regex ProgressRegex = new Regex(@"(\d{1,3}.\d{1,3})%");
+                            Match m = ProgressRegex.Match(line);
                             if (m.Success)
                             {
-                                string size = m.Groups[1].Value.Trim();
+                                string value = m.Value.Replace("%", "");
                                 try
                                 {
-                                    info.Size = size;
-                                    frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "size", size, 0);
+                                    int progress = int.Parse(value.ToString().Split('.')[0]);
+                                    // Values of 0 or above 100 are not forwarded to the row.
+                                    if (progress > 0 && progress <= 100)
+                                    {
+                                        frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "progress", "", progress);
+                                    }
                                 }
                                 catch
                                 {
                                 }
                             }
-                        }
-                        // From "at 1.20MiB/s ETA 00:07", this captures "1.20MiB/s".
-                        Regex VidSpeedRegex = new Regex(@"at (.*) ETA");
-                        m = VidSpeedRegex.Match(line);
-                        if (m.Success)
-                        {
-                            string speed = m.Groups[1].Value.Trim();
-                            try
-                            {
-                                info.Size = speed;
-                                frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "speed", speed, 0);
-                            }
-                            catch
-                            {
-                            }
-                        }
-                        // Captures everything after "ETA ", e.g. "00:07".
-                        Regex ETARegex = new Regex(@"ETA (.*)");
-                        m = ETARegex.Match(line);
-                        if (m.Success)
-                        {
-                            string eta = m.Groups[1].Value.Trim();
-                            info.Size = eta;
-                            frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "eta", eta, 0);
-                        }
-                        // Any line that mentions ffmpeg switches the row to Converting.
-                        if (line.Contains("ffmpeg"))
-                        {
-                            frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "status", "Converting", 0);
-                        }
 
+                            if (String.IsNullOrEmpty(info.Size))
+                            {
+                                // From "of 10.00MiB at 1.20MiB/s", this captures "10.00MiB".
+                                Regex SizeRegex = new Regex(@"of (.*) at");
+                                m = SizeRegex.Match(line);
+                                if (m.Success)
+                                {
+                                    string size = m.Groups[1].Value.Trim();
+                                    try
+                                    {
+                                        info.Size = size;
+                                        frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "size", size, 0);
+                                    }
+                                    catch
+                                    {
+                                    }
+                                }
+                            }
+                            // From "at 1.20MiB/s ETA 00:07", this captures "1.20MiB/s".
+                            Regex VidSpeedRegex = new Regex(@"at (.*) ETA");
+                            m = VidSpeedRegex.Match(line);
+                            if (m.Success)
+                            {
+                                string speed = m.Groups[1].Value.Trim();
+                                try
+                                {
+                                    info.Speed = speed;
+                                    frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "speed", speed, 0);
+                                }
+                                catch
+                                {
+                                }
+                            }
+                            // Captures everything after "ETA ", e.g. "00:07".
+                            Regex ETARegex = new Regex(@"ETA (.*)");
+                            m = ETARegex.Match(line);
+                            if (m.Success)
+                            {
+                                string eta = m.Groups[1].Value.Trim();
+                                info.ETA = eta;
+                                frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "eta", eta, 0);
+                            }
+                            // Any line that mentions ffmpeg switches the row to Converting.
+                            if (line.Contains("ffmpeg"))
+                            {
+                                frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "status", "Converting", 0);
+                            }
+
+                        }
                     }
-                }
-                catch
-                { }
+                    catch
+                    { }
 
+                }
             }
-            while (!process_.StandardError.EndOfStream)
+            catch (ThreadAbortException)
             {
-                string line;
-                line = process_.StandardError.ReadLine();
-
-                try
-                {
-                    if (!String.IsNullOrEmpty(line))
-                        Debug.WriteLine("Error: " + line);
-                }
-                catch
-                { }
+                // The pool's cancel aborts this thread: the downloader is ended with it.
+                if (!process_.HasExited) process_.Kill();
             }
+            process_.WaitForExit();
 
             // The file is searched by TempName because the downloader picks the extension.
             string foundfile = frm.findFileInDirectory(tempFolder, info.TempName);
