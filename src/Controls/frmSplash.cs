@@ -83,7 +83,8 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 			process.Start();
 			process.BeginErrorReadLine();
 			process.BeginOutputReadLine();
-			process.WaitForExit();
+			await Task.Run(() => process.WaitForExit());
+			process.Dispose();
 		}
 		catch (Exception)
 		{
@@ -93,7 +94,7 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 			string str = "";
 			using (MyWebClient myWebClient = new MyWebClient())
 			{
-				str = myWebClient.DownloadString(new Uri(youtube_dl_xml));
+				str = await Task.Run(() => myWebClient.DownloadString(new Uri(youtube_dl_xml)));
 			}
 			if (string.IsNullOrEmpty(str))
 			{
@@ -131,6 +132,7 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 				Settings.Default.Save();
 				Console.WriteLine("Download complete");
 			}
+			File.Delete(tempFile);
 		}
 		catch (Exception)
 		{
