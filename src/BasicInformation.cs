@@ -92,6 +92,7 @@ namespace Free_Youtube_Downloader
             frmMessage msg = new frmMessage(message);
             // Modal, so the caller waits until the dialog is closed.
             msg.ShowDialog();
+            msg.Dispose();
         }
     }
 }

@@ -135,18 +135,22 @@ namespace Free_Youtube_Downloader.Classes
             if (percentage >= 0)
             {
                 //Draw the progress bar and the text
-                g.FillRectangle(new SolidBrush(_ProgressBarColor), cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32((percentage * (cellBounds.Width - 4))), cellBounds.Height / 1 - 5);
+                using (Brush progressBrush = new SolidBrush(_ProgressBarColor))
+                    g.FillRectangle(progressBrush, cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32((percentage * (cellBounds.Width - 4))), cellBounds.Height / 1 - 5);
                 g.DrawString(progressVal.ToString() + "%", cellStyle.Font, foreColorBrush, x, y);
             }
             else
             {
                 //draw the text
                 if (this.DataGridView.CurrentRow.Index == rowIndex)
-                    g.DrawString(progressVal.ToString() + "%", cellStyle.Font, new SolidBrush(cellStyle.SelectionForeColor), x, y);
+                    using (Brush selectionBrush = new SolidBrush(cellStyle.SelectionForeColor))
+                        g.DrawString(progressVal.ToString() + "%", cellStyle.Font, selectionBrush, x, y);
                 else
 
                     g.DrawString(progressVal.ToString() + "%", cellStyle.Font, foreColorBrush, x, y);
             }
+            backColorBrush.Dispose();
+            foreColorBrush.Dispose();
         }
         #region ICloneable Members
 
