@@ -72,14 +72,14 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
-				Arguments = string.Format(" --rm-cache-dir ")
+				Arguments = " --rm-cache-dir "
 			};
 			Process process = new Process
 			{
 				StartInfo = pConfig
 			};
-			process.OutputDataReceived += youtube_dll_OutputDataReceived;
-			process.ErrorDataReceived += youtube_dll_ErrorDataReceived;
+			process.OutputDataReceived += youtube_dl_OutputDataReceived;
+			process.ErrorDataReceived += youtube_dl_ErrorDataReceived;
 			process.Start();
 			process.BeginErrorReadLine();
 			process.BeginOutputReadLine();
@@ -91,23 +91,21 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 		}
 		try
 		{
-			string str = "";
+			string updateList = "";
 			using (MyWebClient myWebClient = new MyWebClient())
 			{
-				str = await Task.Run(() => myWebClient.DownloadString(new Uri(youtube_dl_xml)));
+				updateList = await Task.Run(() => myWebClient.DownloadString(new Uri(youtube_dl_xml)));
 			}
-			if (string.IsNullOrEmpty(str))
+			if (string.IsNullOrEmpty(updateList))
 			{
 				return;
 			}
-			string[] remote = str.Split('|');
-			if (remote.Length != 3 || !(Settings.Default.youtubedlVersion != remote[0]))
+			string[] remote = updateList.Split('|');
+			if (remote.Length != 3 || Settings.Default.youtubedlVersion == remote[0])
 			{
 				return;
 			}
-			string tempPath = Path.GetTempPath();
-			string tempFileName = Path.GetTempFileName();
-			string tempFile = Path.Combine(tempPath, tempFileName);
+			string tempFile = Path.GetTempFileName();
 			Invoke(new MethodInvoker(delegate
 			{
 				lblStatus.Text = "Downloading updates.";
@@ -152,11 +150,11 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 	{
 	}
 
-	private void youtube_dll_ErrorDataReceived(object sender, DataReceivedEventArgs e)
+	private void youtube_dl_ErrorDataReceived(object sender, DataReceivedEventArgs e)
 	{
 	}
 
-	private void youtube_dll_OutputDataReceived(object sender, DataReceivedEventArgs e)
+	private void youtube_dl_OutputDataReceived(object sender, DataReceivedEventArgs e)
 	{
 	}
 
@@ -170,7 +168,7 @@ public class frmSplash : ComponentFactory.Krypton.Toolkit.KryptonForm
 		if (e.Button == MouseButtons.Left)
 		{
 			ReleaseCapture();
-			SendMessage(base.Handle, 161, 2, 0);
+			SendMessage(Handle, WM_NCLBUTTONDOWN, HT_CAPTION, 0);
 		}
 	}
 
