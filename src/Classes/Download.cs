@@ -56,16 +56,10 @@ namespace Free_Youtube_Downloader.Classes
 
         public void download()
         {
-            #region
-            lock (info)
-            {
-            }
-            #endregion
-
             string cookieArgs = "";
             // The cookie file is passed only when the option is on and the file exists. Otherwise
             // the download proceeds without cookies.
-            if (!String.IsNullOrEmpty(cookie) && useCookie && System.IO.File.Exists(cookie))
+            if (!String.IsNullOrEmpty(cookie) && useCookie && File.Exists(cookie))
             {
                 cookieArgs = string.Format(" --cookies=\"{0}\" ", cookie);
             }
@@ -104,10 +98,10 @@ namespace Free_Youtube_Downloader.Classes
                     var webClient = new WebClient();
                     var html = webClient.DownloadString(url);
 
-                    var html_url = HttpUtility.UrlDecode(html);
-                    var meh = JsonConvert.DeserializeObject<Youtube>(frm.GetArgs(html_url, "player_response", '&'));//player_response
+                    var decodedHtml = HttpUtility.UrlDecode(html);
+                    var response = JsonConvert.DeserializeObject<Youtube>(frm.GetArgs(decodedHtml, "player_response", '&'));
 
-                    info.VideoTitle = frm.safeFileName(meh.videoDetails.title);
+                    info.VideoTitle = frm.safeFileName(response.videoDetails.title);
                 }
                 catch
                 {
@@ -130,14 +124,13 @@ namespace Free_Youtube_Downloader.Classes
                         process.StartInfo = start;
                         process.Start();
                         process.BeginErrorReadLine();
-                        StreamReader standardOutput = process.StandardOutput;
                         output = process.StandardOutput.ReadToEnd();
                         process.WaitForExit();
 
                         if (output != null)
                         {
-                            var meh = Newtonsoft.Json.JsonConvert.DeserializeObject<Video>(output.Trim());
-                            info.VideoTitle = frm.safeFileName(meh.Title);
+                            var video = JsonConvert.DeserializeObject<Video>(output.Trim());
+                            info.VideoTitle = frm.safeFileName(video.Title);
                         }
                     }
                     catch
@@ -162,9 +155,7 @@ namespace Free_Youtube_Downloader.Classes
 
             // %(ext)s is left for the downloader to fill in, so the real extension is known only
             // afterwards. The finished file is found by TempName below.
-            string tempFileName = info.TempName + info.Format;
             string tempFilepath = tempFolder + info.TempName + ".%(ext)s";
-            string tempFilepath_ = tempFolder + tempFileName;
 
             frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "status", "Starting", 0);
 
@@ -235,7 +226,7 @@ namespace Free_Youtube_Downloader.Classes
                                 string value = m.Value.Replace("%", "");
                                 try
                                 {
-                                    int progress = int.Parse(value.ToString().Split('.')[0]);
+                                    int progress = int.Parse(value.Split('.')[0]);
                                     // Values of 0 or above 100 are not forwarded to the row.
                                     if (progress > 0 && progress <= 100)
                                     {
@@ -312,13 +303,13 @@ namespace Free_Youtube_Downloader.Classes
             // The file is searched by TempName because the downloader picks the extension.
             string foundfile = frm.findFileInDirectory(tempFolder, info.TempName);
 
-            if (System.IO.File.Exists(foundfile))
+            if (File.Exists(foundfile))
             {
                 string target_path = info.FileName;
                 target_path = frm.getNextFileName(target_path);
                 // The copy overwrites whatever is at the returned path. The temp file stays in
                 // tempFolder.
-                System.IO.File.Copy(foundfile, target_path, true);
+                File.Copy(foundfile, target_path, true);
                 frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "status", "Finished", 0);
                 frm.updateRowStatus(Thread.CurrentThread.ManagedThreadId, "info", target_path, 0);
             }
