@@ -67,7 +67,6 @@ namespace Free_Youtube_Downloader.Classes
             }
             int progressVal = Convert.ToInt32(value);
             float percentage = ((float)progressVal / 100.0f); //Need to convert to float before division; otherwise C# returns int which is 0 for anything but 100%.
-            Brush backColorBrush = new SolidBrush(cellStyle.BackColor);
             Brush foreColorBrush = new SolidBrush(cellStyle.ForeColor);
 
             // Draws the cell grid
@@ -82,12 +81,12 @@ namespace Free_Youtube_Downloader.Classes
             float y = cellBounds.Y;
             // The label's width and height drive the alignment offsets. Example: MiddleCenter in a
             // 100px-wide cell with a 30px label gives x = X + 50 - 15 = X + 35.
-            float percentageTextSize = TextRenderer.MeasureText(progressVal.ToString() + "%", cellStyle.Font).Width;
+            float percentageTextWidth = TextRenderer.MeasureText(progressVal.ToString() + "%", cellStyle.Font).Width;
             float percentageTextHeight = TextRenderer.MeasureText(progressVal.ToString() + "%", cellStyle.Font).Height;
             switch (cellStyle.Alignment)
             {
                 case DataGridViewContentAlignment.BottomCenter:
-                    x = cellBounds.X + ((cellBounds.Width / 2) - (percentageTextSize / 2));
+                    x = cellBounds.X + ((cellBounds.Width / 2) - (percentageTextWidth / 2));
                     y = cellBounds.Y + cellBounds.Height - percentageTextHeight;
                     break;
                 case DataGridViewContentAlignment.BottomLeft:
@@ -95,11 +94,11 @@ namespace Free_Youtube_Downloader.Classes
                     y = cellBounds.Y + cellBounds.Height - percentageTextHeight;
                     break;
                 case DataGridViewContentAlignment.BottomRight:
-                    x = cellBounds.X + cellBounds.Width - percentageTextSize;
+                    x = cellBounds.X + cellBounds.Width - percentageTextWidth;
                     y = cellBounds.Y + cellBounds.Height - percentageTextHeight;
                     break;
                 case DataGridViewContentAlignment.MiddleCenter:
-                    x = cellBounds.X + ((cellBounds.Width / 2) - (percentageTextSize / 2));
+                    x = cellBounds.X + ((cellBounds.Width / 2) - (percentageTextWidth / 2));
                     y = cellBounds.Y + ((cellBounds.Height / 2) - (percentageTextHeight / 2));
                     break;
                 case DataGridViewContentAlignment.MiddleLeft:
@@ -107,11 +106,11 @@ namespace Free_Youtube_Downloader.Classes
                     y = cellBounds.Y + ((cellBounds.Height / 2) - (percentageTextHeight / 2));
                     break;
                 case DataGridViewContentAlignment.MiddleRight:
-                    x = cellBounds.X + cellBounds.Width - percentageTextSize;
+                    x = cellBounds.X + cellBounds.Width - percentageTextWidth;
                     y = cellBounds.Y + ((cellBounds.Height / 2) - (percentageTextHeight / 2));
                     break;
                 case DataGridViewContentAlignment.TopCenter:
-                    x = cellBounds.X + ((cellBounds.Width / 2) - (percentageTextSize / 2));
+                    x = cellBounds.X + ((cellBounds.Width / 2) - (percentageTextWidth / 2));
                     y = cellBounds.Y;
                     break;
                 case DataGridViewContentAlignment.TopLeft:
@@ -119,7 +118,7 @@ namespace Free_Youtube_Downloader.Classes
                     y = cellBounds.Y;
                     break;
                 case DataGridViewContentAlignment.TopRight:
-                    x = cellBounds.X + cellBounds.Width - percentageTextSize;
+                    x = cellBounds.X + cellBounds.Width - percentageTextWidth;
                     y = cellBounds.Y;
                     break;
                 // Any other alignment, such as NotSet, draws the label at the top-left.
@@ -136,7 +135,7 @@ namespace Free_Youtube_Downloader.Classes
             {
                 //Draw the progress bar and the text
                 using (Brush progressBrush = new SolidBrush(_ProgressBarColor))
-                    g.FillRectangle(progressBrush, cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32((percentage * (cellBounds.Width - 4))), cellBounds.Height / 1 - 5);
+                    g.FillRectangle(progressBrush, cellBounds.X + 2, cellBounds.Y + 2, Convert.ToInt32((percentage * (cellBounds.Width - 4))), cellBounds.Height - 5);
                 g.DrawString(progressVal.ToString() + "%", cellStyle.Font, foreColorBrush, x, y);
             }
             else
@@ -149,7 +148,6 @@ namespace Free_Youtube_Downloader.Classes
 
                     g.DrawString(progressVal.ToString() + "%", cellStyle.Font, foreColorBrush, x, y);
             }
-            backColorBrush.Dispose();
             foreColorBrush.Dispose();
         }
         #region ICloneable Members
